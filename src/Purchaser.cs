@@ -1,0 +1,205 @@
+using System;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.Purchasing.Extension;
+using UnityEngine.SceneManagement;
+
+// Deriving the Purchaser class from IStoreListener enables it to receive messages from Unity Purchasing.
+public class Purchaser : MonoBehaviour, IStoreListener
+{
+	// General product identifier for the remove ads product, and its store-specific identifiers.
+	private static string kProductIDRemoveAds = "removeAds";
+
+	private static string kProductNameAppleRemoveAds = "removeAds";
+	private static string kProductNameGooglePlayRemoveAds = "removeads";
+
+	private static IStoreController m_StoreController;          // The Unity Purchasing system.
+	private static IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
+
+	private void Start()
+	{
+		// If we haven't set up the Unity Purchasing reference
+		if (m_StoreController == null)
+		{
+			// Begin to configure our connection to Purchasing
+			InitializePurchasing();
+		}
+	}
+
+	public void InitializePurchasing()
+	{
+		// If we have already connected to Purchasing ...
+		if (IsInitialized())
+		{
+			// ... we are done here.
+			return;
+		}
+
+		// Create a builder, first passing in a suite of Unity provided stores.
+		var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+
+		// Add a product to sell / restore by way of its identifier, associating the general identifier
+		// with its store-specific identifiers.
+		builder.AddProduct(kProductIDRemoveAds, ProductType.NonConsumable, new IDs() {
+				{ kProductNameAppleRemoveAds, AppleAppStore.Name },
+				{ kProductNameGooglePlayRemoveAds, GooglePlay.Name },
+			});
+
+		// Kick off the remainder of the set-up with an asynchrounous call, passing the configuration 
+		// and this class' instance. Expect a response either in OnInitialized or OnInitializeFailed.
+		UnityPurchasing.Initialize(this, builder);
+	}
+
+	private bool IsInitialized()
+	{
+		// Only say we are initialized if both the Purchasing references are set.
+		return m_StoreController != null && m_StoreExtensionProvider != null;
+	}
+
+	public void BuyRemoveAds()
+	{
+		UIManager.Instance.TogglePurchaseInProgress(true);
+		BuyProductID(kProductIDRemoveAds);
+	}
+
+	void BuyProductID(string productId)
+	{
+		// If Purchasing has been initialized ...
+		try
+		{
+			if (IsInitialized())
+			{
+				// ... look up the Product reference with the general product identifier and the Purchasing 
+				// system's products collection.
+				Product product = m_StoreController.products.WithID(productId);
+
+				// If the look up found a product for this device's store and that product is ready to be sold ... 
+				if (product != null && product.availableToPurchase)
+				{
+					Debug.Log(string.Format("Purchasing product asychronously: '{0}'", product.definition.id));
+					// ... buy the product. Expect a response either through ProcessPurchase or OnPurchaseFailed 
+					// asynchronously.
+					m_StoreController.InitiatePurchase(product);
+				}
+				// Otherwise ...
+				else
+				{
+					// ... report the product look-up failure situation  
+					Debug.Log("BuyProductID: FAIL. Not purchasing product, either is not found or is not available for purchase");
+					UIManager.Instance.TogglePurchaseInProgress(false);
+				}
+			}
+			// Otherwise ...
+			else
+			{
+				// ... report the fact Purchasing has not succeeded initializing yet. Consider waiting longer or 
+				// retrying initialization.
+				Debug.Log("BuyProductID FAIL. Not initialized.");
+				UIManager.Instance.TogglePurchaseInProgress(false);
+			}
+		}
+		catch (Exception e)
+		{
+			Debug.Log("BuyProductID: FAIL. Exception during purchase. " + e);
+			UIManager.Instance.TogglePurchaseInProgress(false);
+		}
+	}
+
+	// Restore purchases previously made by this customer. Some platforms automatically restore purchases, like Google. 
+	// Apple currently requires explicit purchase restoration for IAP, conditionally displaying a password prompt.
+	public void RestorePurchases()
+	{
+		// If Purchasing has not yet been set up ...
+		if (!IsInitialized())
+		{
+			// ... report the situation and stop restoring. Consider either waiting longer, or retrying initialization.
+			Debug.Log("RestorePurchases FAIL. Not initialized.");
+			return;
+		}
+
+		// If we are running on an Apple device ... 
+		if (Application.platform == RuntimePlatform.IPhonePlayer ||
+			Application.platform == RuntimePlatform.OSXPlayer)
+		{
+			// ... begin restoring purchases
+			Debug.Log("RestorePurchases started ...");
+
+			// Fetch the Apple store-specific subsystem.
+			var apple = m_StoreExtensionProvider.GetExtension<IAppleExtensions>();
+			// Begin the asynchronous process of restoring purchases. Expect a confirmation response in 
+			// the Action<bool> below, and ProcessPurchase if there are previously purchased products to restore.
+			apple.RestoreTransactions((result) =>
+			{
+				// The first phase of restoration. If no more responses are received on ProcessPurchase then 
+				// no purchases are available to be restored.
+				Debug.Log("RestorePurchases continuing: " + result + ". If no further messages, no purchases available to restore.");
+			});
+		}
+		// Otherwise ...
+		else
+		{
+			// ... we are not running on an Apple device. No work is necessary to restore purchases.
+			Debug.Log("RestorePurchases FAIL. Not supported on this platform. Current = " + Application.platform);
+		}
+	}
+
+
+	//  
+	// --- IStoreListener
+	//
+
+	public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
+	{
+		// Purchasing has succeeded initializing. Collect our Purchasing references.
+		Debug.Log("OnInitialized: PASS");
+
+		// Overall Purchasing system, configured with products for this application.
+		m_StoreController = controller;
+		// Store specific subsystem, for accessing device-specific store features.
+		m_StoreExtensionProvider = extensions;
+
+		Debug.Log("Available items:");
+		foreach (var item in controller.products.all)
+		{
+			if (item.availableToPurchase && item.definition.id == kProductIDRemoveAds)
+			{
+				UIManager.Instance.UpdateRemoveAdsPrice(item.metadata.localizedPriceString);
+			}
+		}
+	}
+
+
+	public void OnInitializeFailed(InitializationFailureReason error)
+	{
+		// Purchasing set-up has not succeeded. Check error for reason. Consider sharing this reason with the user.
+		Debug.Log("OnInitializeFailed InitializationFailureReason:" + error);
+	}
+
+
+	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
+	{
+		UIManager.Instance.TogglePurchaseInProgress(false);
+		// The remove ads product has been purchased by this user.
+		if (String.Equals(args.purchasedProduct.definition.id, kProductIDRemoveAds, StringComparison.Ordinal))
+		{
+			Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
+			UIManager.Instance.RemoveAds();
+			PlayerPrefs.SetInt("removeAds",1);
+		}
+
+		// Return a flag indicating whether this product has completely been received, or if the application needs 
+		// to be reminded of this purchase at next app launch. Use PurchaseProcessingResult.Pending when still 
+		// saving purchased products to the cloud, and when that save is delayed. 
+		return PurchaseProcessingResult.Complete;
+	}
+
+	public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
+	{
+		// A product purchase attempt did not succeed. Check failureReason for more detail. Consider sharing 
+		// this reason with the user to guide their troubleshooting actions.
+		UIManager.Instance.TogglePurchaseInProgress(false);
+		Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}",
+			product.definition.storeSpecificId, failureReason));
+		ErrorMessage.Instance.ShowErrorMessage("purchase", "purchase failed. please try again.");
+	}
+}
