@@ -117,6 +117,12 @@ public class ContinuePanel : MonoBehaviour
 	}
 
 
+	public void ContinueFromHouseAd()
+	{
+		uiObject.Hide();
+		StartCoroutine(ContinueWithDelay());
+	}
+
 	IEnumerator ContinueWithDelay()
 	{
 		// WaitForSeconds uses scaled time.

@@ -70,8 +70,8 @@ public class FloatingOrigin : MonoBehaviour
                 }
                 
             }
-        }
 
-		GameManager.Instance.ResetFloatingOrigin(cameraPosition.z);
+            GameManager.Instance.ResetFloatingOrigin(cameraPosition.z);
+        }
 	}
 }

@@ -65,6 +65,11 @@ public class GameManager : MonoBehaviour
         }
 	}
 
+	void Start()
+	{
+		StartGame();
+	}
+
 	public void StartGame()
     {
         gameState = GameState.demo;
@@ -328,5 +333,14 @@ public class GameManager : MonoBehaviour
 
 	public void ResetFloatingOrigin(float resetAmount)
     {
+        // Moves the world z values that live outside transforms back with the world.
+        for (int i = 0; i < carsStillOnTheRoad.Count; i++)
+        {
+            carsStillOnTheRoad[i].parkingSpotZPosition -= resetAmount;
+        }
+        for (int i = 0; i < stationaryCarPools.Length; i++)
+        {
+            stationaryCarPools[i].ResetFloatingOrigin(resetAmount);
+        }
     }
 }

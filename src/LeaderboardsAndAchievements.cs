@@ -17,6 +17,7 @@ public class LeaderboardsAndAchievements : MonoBehaviour
 	const string achievementIdCrash100 = "ACHIEVEMENT_ID_CRASH100_PLACEHOLDER";
 
 	private int crashCount;
+	private int retryCount;
 
 	public enum Achievements { Score10, Score50, Retry25Times, ShareAnImage, crash100Times };
 	// Use this for initialization
@@ -24,6 +25,7 @@ public class LeaderboardsAndAchievements : MonoBehaviour
 	{
 		Instance = this;
 		crashCount = PlayerPrefs.GetInt("crashCount");
+		retryCount = PlayerPrefs.GetInt("retryCount");
 		PlayGamesPlatform.Activate();
 	}
 
@@ -141,6 +143,17 @@ public class LeaderboardsAndAchievements : MonoBehaviour
 		if (crashCount == 100)
 		{
 			ReportAchievement(Achievements.crash100Times);
+		}
+	}
+
+	public void Retried()
+	{
+		retryCount++;
+		PlayerPrefs.SetInt("retryCount", retryCount);
+
+		if (retryCount == 25)
+		{
+			ReportAchievement(Achievements.Retry25Times);
 		}
 	}
 }

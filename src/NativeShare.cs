@@ -69,7 +69,7 @@ public class NativeShare : MonoBehaviour
         PlayerPrefs.SetString("lastImageTaken", filename);
     }
 
-    public void HideScreenshot(float delay)
+    public void HideScreenshot(float delay = 0)
     {
         uiParent.DOScale(0.01f, 0.25f).SetDelay(delay).OnComplete(DeactivateScreenshot);
     }
