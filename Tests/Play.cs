@@ -65,7 +65,12 @@ static class Play
 		DriveToBrakePoint();
 		Car parked = CurrentCar;
 		Do(TowardsSpot);
-		while (CurrentCar == parked)
+		UntilNextCar(parked);
+	}
+
+	public static void UntilNextCar(Car previous)
+	{
+		while (!CurrentCar || CurrentCar == previous)
 		{
 			Frame();
 		}

@@ -23,7 +23,7 @@ public class RunTests
 		Assert.Equal(GameManager.GameState.playing, GameManager.Instance.gameState);
 		Assert.True(CurrentCar.scoreText.gameObject.activeSelf);
 		Assert.InRange(CurrentCar.transform.position.z, -18, -17);
-		Assert.All(GameManager.Instance.stationaryCarPools, pool => Assert.Equal(-40, pool.transform.position.z + Object.FindObjectsOfType(typeof(StationaryCar)).Min(c => ((StationaryCar)c).transform.position.z), 0));
+		Assert.Equal(-40, Object.FindObjectsOfType(typeof(StationaryCar)).Min(c => ((StationaryCar)c).transform.position.z));
 		Assert.True(Shown(UIManager.Instance.pauseButton.gameObject));
 	}
 
@@ -41,10 +41,7 @@ public class RunTests
 		DriveToBrakePoint();
 		Car parked = CurrentCar;
 		parked.ProvideInput(parked.parkingSpotOnLeft ? Car.Direction.Left : Car.Direction.Right);
-		while (CurrentCar == parked)
-		{
-			Frame();
-		}
+		UntilNextCar(parked);
 		Assert.True(GameManager.Instance.score > score);
 	}
 
@@ -86,7 +83,7 @@ public class RunTests
 		Assert.False(Logged("Sound crash"));
 		Do("wait 0.25");
 		Assert.True(Logged("Sound crash"));
-		Assert.Single(GameManager.Instance.collisionParticles.GetParticles(new ParticleSystem.Particle[9]) == 1 ? new[] { 1 } : new int[0]);
+		Assert.Equal(1, GameManager.Instance.collisionParticles.GetParticles(new ParticleSystem.Particle[9]));
 		Assert.Equal(4, Object.FindObjectsOfType(typeof(Wheel)).Length);
 		Assert.Equal(1, PlayerPrefs.GetInt("crashCount"));
 		Assert.True(Logged("Analytics GameOver FailType=Crash, Score=0"));
@@ -120,10 +117,7 @@ public class RunTests
 		Car crashed = CurrentCar;
 		float cameraZ = GameManager.Instance.cameraFollow.transform.position.z;
 		Do("click watch");
-		while (!CurrentCar || CurrentCar == crashed)
-		{
-			Frame();
-		}
+		UntilNextCar(crashed);
 		Assert.True(Logged("AdMob showing"));
 		Assert.Equal(cameraZ - 18, CurrentCar.transform.position.z, 0);
 		Assert.Equal(cameraZ - 10, Object.FindObjectsOfType(typeof(StationaryCar)).Min(c => ((StationaryCar)c).transform.position.z), 0);
