@@ -347,6 +347,7 @@ namespace UnityEngine
 				later.Remove(call);
 				call.action();
 			}
+			objects.RemoveAll(o => o.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);
 			MonoBehaviour[] all = behaviours.ToArray();
 			foreach (MonoBehaviour b in all.Where(b => b.Running && !b.started))
