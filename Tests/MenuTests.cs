@@ -21,13 +21,15 @@ public class MenuTests
 		Assert.True(Shown(UIManager.Instance.tapToBegin.gameObject));
 		Assert.True(Shown(NativeShare.Instance.uiParent.gameObject));
 		string first = Assert.Single(Screenshots("Handbrake*.png"));
-		// The high score only rises; the previous screenshot goes.
+		Sprite shot = NativeShare.Instance.screenshotUIImage.sprite;
+		// The high score only rises; the previous screenshot goes, its file, texture and sprite.
 		Do("click begin");
 		Do("wait 1");
 		Assert.False(NativeShare.Instance.uiParent.gameObject.activeSelf);
 		GameOver();
 		Assert.Equal(score, PlayerPrefs.GetInt("highScore"));
 		Assert.NotEqual(first, Assert.Single(Screenshots("Handbrake*.png")));
+		Assert.True(shot.texture == null && shot == null);
 	}
 
 	[Fact]

@@ -85,6 +85,8 @@ public class RunTests
 		Assert.True(Logged("Sound crash"));
 		Assert.Equal(1, GameManager.Instance.collisionParticles.GetParticles(new ParticleSystem.Particle[9]));
 		Assert.Equal(4, Object.FindObjectsOfType(typeof(Wheel)).Length);
+		// Only the car that was hit is a live body; the pool placed the others kinematic.
+		Assert.Single(Object.FindObjectsOfType(typeof(StationaryCar)), c => !((StationaryCar)c).GetComponent<Rigidbody>().isKinematic);
 		Assert.Equal(1, PlayerPrefs.GetInt("crashCount"));
 		Assert.True(Logged("Analytics GameOver FailType=Crash, Score=0"));
 		Assert.False(Shown(UIManager.Instance.continuePanel.gameObject));

@@ -27,7 +27,12 @@ public class NativeShare : MonoBehaviour
         screenshotName = screenshotName.Replace(".", string.Empty);
         screenshotName += ".png";
 
-        //create screenshot texture
+        //create screenshot texture, destroying the previous one and its sprite
+        if (screenshotTexture != null)
+        {
+            Destroy(screenshotUIImage.sprite);
+            Destroy(screenshotTexture);
+        }
         screenshotTexture = new Texture2D(Screen.width, Screen.height); //screenshot
         screenshotTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         SaveScreenshot(screenshotName); //save screenshot to phone as a file

@@ -28,7 +28,10 @@ public class StationaryCar : MonoBehaviour
         {
             wheels[i].gameObject.SetActive(activate);
         }
-        ActivateRigidbody();
+        if (activate)
+        {
+            ActivateRigidbody();
+        }
     }
 
     public void ActivateRigidbody()
