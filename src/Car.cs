@@ -231,7 +231,7 @@ public class Car : MonoBehaviour
 
 		// Kept each frame so a crash can hand this motion to the Rigidbody in ActivateRigidbody.
 		angularVelocity = new Vector3(0,transform.rotation.eulerAngles.y - previousangle,0);
-		velocity = new Vector3(preX - transform.position.x, 0 ,speed);
+		velocity = new Vector3(xPosition - preX, 0 ,speed);
 		transform.position = new Vector3(xPosition, transform.position.y, transform.position.z);
 
 		if (speed == 0)
@@ -437,7 +437,7 @@ public class Car : MonoBehaviour
 		this.rb.angularVelocity = angularVelocity * 4f;
 		// The crash motion is a damped copy of the slide: spin is raised 4x and velocity is
 		// halved.
-		this.rb.velocity = transform.InverseTransformDirection(velocity) * 0.5f;
+		this.rb.velocity = velocity * 0.5f;
 	}
 
 	void ResetCar()

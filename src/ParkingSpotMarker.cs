@@ -49,6 +49,7 @@ public class ParkingSpotMarker : MonoBehaviour
 	public void ClearMarker()
 	{
 		transform.DOKill();
+		sides.transform.DOKill();
 		material.DOKill();
 		material.color = materialColor;
 		sides.transform.localScale = new Vector3(1, 1, 1);

@@ -185,7 +185,6 @@ namespace UnityEngine
 		}
 
 		internal Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
-		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 		public Transform GetChild(int index) => children[index];
 
 		/// <summary>Keeps the world position, rotation and scale.</summary>
